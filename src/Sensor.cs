@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+using Microsoft.Win32;
+
+
+namespace VelvoTra
+{
+    public class Sensor
+    {
+        
+    }
+}
