@@ -216,7 +216,7 @@ namespace VelvoTra
         void sendTelegram(ConfiguratorTelegram telegram)
         {
             programmer.sendIrTelegram = telegram;
-            programmer.sendUsbPacket = new UsbPacket(UsbPacket.enum_programmerUsbCommand.PROGRAMMER_USB_COMMAND_SEND_TO_IR,
+            programmer.sendUsbPacket = new UsbPacket(UsbPacket.enum_programmerUsbCommand.PROGRAMMER_USB_COMMAND_SEND_CONF_IR_GET_REPLY,
                                                                          ConfiguratorTelegram.CONFIGURATOR_TELEGRAM_LENGTH_BYTE,
                                                                          programmer.sendIrTelegram.getByteStream());
             Thread.Sleep((int)(5)); // IR telegram sending with relatively minimum USB polling intervall
@@ -300,7 +300,7 @@ namespace VelvoTra
                     sendTelegram(new ConfiguratorTelegram(
                                                               ConfiguratorTelegram.enum_configuratorCommand.CONFIGURATOR_CMD_PROPA_CHOOSE_BUTTON,
                                                               (byte)presetButtonConfig.buttonNumber,
-                                                              0));
+                                                              (byte)0));
                     waitForUsbPacketAndCheckAllGoodAndAnswerOk();                   
                     //
                     progresValue += progresStep;
@@ -387,7 +387,7 @@ namespace VelvoTra
                     sendTelegram(new ConfiguratorTelegram(
                                                               ConfiguratorTelegram.enum_configuratorCommand.CONFIGURATOR_CMD_PROPA_SAVE_END_BUTTON,
                                                               (byte)presetButtonConfig.buttonNumber,
-                                                              0));
+                                                              (byte)0));
                     waitForUsbPacketAndCheckAllGoodAndAnswerOk();
                     //
                     progresValue += progresStep;
@@ -398,7 +398,7 @@ namespace VelvoTra
                 sendTelegram(new ConfiguratorTelegram(
                                                                ConfiguratorTelegram.enum_configuratorCommand.CONFIGURATOR_CMD_EXIT,
                                                                0,
-                                                               0));
+                                                               (byte)0));
                 waitForUsbPacketAndCheckAllGoodAndAnswerOk();
 
                 programmer.programStatusString = Application.Current.Resources["text_programSuccessful"] as string;
@@ -503,13 +503,13 @@ namespace VelvoTra
                         sendTelegram(new ConfiguratorTelegram(
                                                                   ConfiguratorTelegram.enum_configuratorCommand.CONFIGURATOR_CMD_PROPA_READ,
                                                                   (byte)eget.PropaMemory.enum_propaMemoryIndex.PROPA_MEM_PROTOCOL_VERSION_IR,
-                                                                  0));
+                                                                  (byte)0));
                         waitForUsbPacketAndCheckAllGood();
                         
                         // The first archive protocol with a matching version is taken. Data is
                         // then copied into that shared object, so it holds the read values
                         // afterwards.
-                        protocolIr = mainWindow.dataArchive.protocolListAll.Where(proto => (proto.sendInterface == (byte)Protocol.enum_sendInterface.IR || proto.sendInterface == (byte)Protocol.enum_sendInterface.IRRF) &&
+                        protocolIr = mainWindow.dataArchive.protocolListAll.Where(proto => (proto.sendInterface == Protocol.SEND_INTERFACE_IR || proto.sendInterface == Protocol.SEND_INTERFACE_RFIR) &&
                                                                                            proto.irParameter.protocolVersion == programmer.receiveIrTelegram.data16).FirstOrDefault();
 
                         // determine the carrier type from the protocolVersion
@@ -524,7 +524,7 @@ namespace VelvoTra
                         sendTelegram(new ConfiguratorTelegram(
                                                                   ConfiguratorTelegram.enum_configuratorCommand.CONFIGURATOR_CMD_PROPA_READ,
                                                                   (byte)eget.PropaMemory.enum_propaMemoryIndex.PROPA_MEM_DATA_PACKET_IR,
-                                                                  0));
+                                                                  (byte)0));
                         waitForUsbPacketAndCheckAllGood();
                         Array.Copy(programmer.receiveIrTelegram.data, protocolIr.irParameter.data, Math.Min(ConfiguratorTelegram.CONFIGURATOR_TELEGRAM_DATA_LENGTH_BYTE, protocolIr.irParameter.data.Length));
 
@@ -536,7 +536,7 @@ namespace VelvoTra
                             sendTelegram(new ConfiguratorTelegram(
                                                                       ConfiguratorTelegram.enum_configuratorCommand.CONFIGURATOR_CMD_PROPA_READ,
                                                                       (byte)eget.PropaMemory.enum_propaMemoryIndex.PROPA_MEM_PREAMBLE_PACKET_CMD_IR,
-                                                                      0));
+                                                                      (byte)0));
                             waitForUsbPacketAndCheckAllGood();
                             Array.Copy(programmer.receiveIrTelegram.data, protocolIr.irParameter.preambleData, Math.Min(ConfiguratorTelegram.CONFIGURATOR_TELEGRAM_DATA_LENGTH_BYTE, protocolIr.irParameter.preambleData.Length));
                        
@@ -559,17 +559,17 @@ namespace VelvoTra
                         sendTelegram(new ConfiguratorTelegram(
                                                                   ConfiguratorTelegram.enum_configuratorCommand.CONFIGURATOR_CMD_PROPA_READ,
                                                                   (byte)eget.PropaMemory.enum_propaMemoryIndex.PROPA_MEM_DATA_TELEGRAM_NUMBER_RF,
-                                                                  0));
+                                                                  (byte)0));
                         waitForUsbPacketAndCheckAllGood();
 
-                        protocolRf = mainWindow.dataArchive.protocolListAll.Where(proto => (proto.sendInterface == (byte)Protocol.enum_sendInterface.RF || proto.sendInterface == (byte)Protocol.enum_sendInterface.IRRF) &&
+                        protocolRf = mainWindow.dataArchive.protocolListAll.Where(proto => (proto.sendInterface == Protocol.SEND_INTERFACE_RF || proto.sendInterface == Protocol.SEND_INTERFACE_RFIR) &&
                                                                                               proto.rfParameter.dataTelegramNumber == programmer.receiveIrTelegram.data16).FirstOrDefault();
 
                         // rf parameter part 1
                         sendTelegram(new ConfiguratorTelegram(
                                                                   ConfiguratorTelegram.enum_configuratorCommand.CONFIGURATOR_CMD_PROPA_READ,
                                                                   (byte)eget.PropaMemory.enum_propaMemoryIndex.PROPA_MEM_DATA_PACKET_RF,
-                                                                  0));
+                                                                  (byte)0));
                         waitForUsbPacketAndCheckAllGood();
                         Array.Copy(programmer.receiveIrTelegram.data, protocolRf.rfParameter.data, Math.Min(ConfiguratorTelegram.CONFIGURATOR_TELEGRAM_DATA_LENGTH_BYTE, protocolRf.rfParameter.data.Length));
 
@@ -579,7 +579,7 @@ namespace VelvoTra
                             sendTelegram(new ConfiguratorTelegram(
                                                                       ConfiguratorTelegram.enum_configuratorCommand.CONFIGURATOR_CMD_PROPA_READ,
                                                                       (byte)eget.PropaMemory.enum_propaMemoryIndex.PROPA_MEM_PREAMBLE_PACKET_CMD_RF,
-                                                                      0));
+                                                                      (byte)0));
                             waitForUsbPacketAndCheckAllGood();
                             Array.Copy(programmer.receiveIrTelegram.data, protocolRf.rfParameter.preambleData, Math.Min(ConfiguratorTelegram.CONFIGURATOR_TELEGRAM_DATA_LENGTH_BYTE, protocolRf.rfParameter.preambleData.Length));
                         }
@@ -653,7 +653,7 @@ namespace VelvoTra
                 sendTelegram(new ConfiguratorTelegram(
                                                           ConfiguratorTelegram.enum_configuratorCommand.CONFIGURATOR_CMD_GLOPA_READ,
                                                           (byte)eget.PropaMemory.enum_propaMemoryIndex.GLOBAL_TYPE_USERDEV,
-                                                          0));
+                                                          (byte)0));
                 waitForUsbPacketAndCheckAllGood();
 
                Handsender handsender =  mainWindow.dataArchive.handsenderListAll.Where(hs => hs.type == programmer.receiveIrTelegram.data16).FirstOrDefault();
@@ -693,7 +693,7 @@ namespace VelvoTra
                 sendTelegram(new ConfiguratorTelegram(
                                                           ConfiguratorTelegram.enum_configuratorCommand.CONFIGURATOR_CMD_GLOPA_READ,
                                                           (byte)eget.PropaMemory.enum_propaMemoryIndex.GLOBAL_SOFTWARE_REVISION,
-                                                          0));
+                                                          (byte)0));
                 waitForUsbPacketAndCheckAllGood();
                 programmer.programCurrentSoftwareVersion = Programmer.getSoftHardWareVersionFromUInt16(programmer.receiveIrTelegram.data16);
 
@@ -702,7 +702,7 @@ namespace VelvoTra
                 sendTelegram(new ConfiguratorTelegram(
                                                           ConfiguratorTelegram.enum_configuratorCommand.CONFIGURATOR_CMD_GLOPA_READ,
                                                           (byte)eget.PropaMemory.enum_propaMemoryIndex.GLOBAL_HARDWARE_REVISION,
-                                                          0));
+                                                          (byte)0));
                 waitForUsbPacketAndCheckAllGood();
                 programmer.programCurrentHardwareVersion = Programmer.getSoftHardWareVersionFromUInt16(programmer.receiveIrTelegram.data16);
 
@@ -711,7 +711,7 @@ namespace VelvoTra
                 sendTelegram(new ConfiguratorTelegram(
                                                          ConfiguratorTelegram.enum_configuratorCommand.CONFIGURATOR_CMD_GLOPA_READ,
                                                          (byte)eget.PropaMemory.enum_propaMemoryIndex.GLOBAL_SERIAL_NUMBER,
-                                                         0));
+                                                         (byte)0));
                 waitForUsbPacketAndCheckAllGood();
                 programmer.programCurrentSerialNumber = Convert.ToString(programmer.receiveIrTelegram.data32);
 

@@ -81,18 +81,18 @@ namespace VelvoTra
             if (currentData is TelegramAddressRealData)
             {
                 TelegramAddressRealData res = currentData as TelegramAddressRealData;
-                if ((irParameter.protocolVersion == (byte)IrParameter.PROTOCOL_VERSION.EURO_IRS)                       //euro_irs
-                    || (irParameter.protocolVersion == (byte)IrParameter.PROTOCOL_VERSION.EURO_IRS_TELEGRAMS16)    //euro_irs16
-                    || (irParameter.protocolVersion == (byte)IrParameter.PROTOCOL_VERSION.EURO_BURST_IRS160))     //burst_irs160
+                if ((irParameter.protocolVersion == (byte)PROTOCOL_ID.PROTOCOL_VERSION_ID_IR_CARRIER_IRS)                       //euro_irs
+                    || (irParameter.protocolVersion == (byte)PROTOCOL_ID.PROTOCOL_VERSION_ID_IR_CARRIER_16_TELEGRAMS_IRS)    //euro_irs16
+                    || (irParameter.protocolVersion == (byte)PROTOCOL_ID.PROTOCOL_VERSION_ID_IR_CARRIER_160MS_BURST_IRS))     //burst_irs160
                 {
                     generateIrCarrierIrsDataHelperFunction(res.realData, res.address);
                 }
-                else if (irParameter.protocolVersion == (byte)IrParameter.PROTOCOL_VERSION.PPM_IRS)                  //ppm_irs
+                else if (irParameter.protocolVersion == (byte)PROTOCOL_ID.PROTOCOL_VERSION_ID_IR_PPM_IRS)                  //ppm_irs
                 {
                     generateIrPpmIrsDataHelperFunction(res.realData, res.address);
                 }
-                else if ((irParameter.protocolVersion == (byte)IrParameter.PROTOCOL_VERSION.SIEMENS_KLAUS)
-                    || (irParameter.protocolVersion == (byte)IrParameter.PROTOCOL_VERSION.SIEMENS_SMS))
+                else if ((irParameter.protocolVersion == (byte)PROTOCOL_ID.PROTOCOL_VERSION_ID_IR_SIEMENS_KLAUS)
+                    || (irParameter.protocolVersion == (byte)PROTOCOL_ID.PROTOCOL_VERSION_ID_IR_SMS))
                 {
                     //info - generate only realdata without address
                     generateIrSiemensDataHelperFunction(res.realData);
