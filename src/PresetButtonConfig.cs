@@ -51,14 +51,14 @@ namespace VelvoTra
         public PresetSEConfig selectedPresetSeConfigIr
         {
             get { return selectedPresetSeConfigIrInternal; }
-            set { selectedPresetSeConfigIrInternal = value; OnPropertyChanged("selectedPresetSeConfigIr"); }
+            set { selectedPresetSeConfigIrInternal = value; OnPropertyChanged("selectedPresetSeConfigIr"); OnPropertyChanged("maxVisibleChannelIr"); }
         }
 
         [XmlIgnore]
         public PresetSEConfig selectedPresetSeConfigRf
         {
             get { return selectedPresetSeConfigRfInternal; }
-            set { selectedPresetSeConfigRfInternal = value; OnPropertyChanged("selectedPresetSeConfigRf"); }
+            set { selectedPresetSeConfigRfInternal = value; OnPropertyChanged("selectedPresetSeConfigRf"); OnPropertyChanged("maxVisibleChannelRf"); }
         }
 
         [XmlIgnore]

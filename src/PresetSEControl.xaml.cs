@@ -9,7 +9,8 @@ namespace VelvoTra
     public partial class PresetSEControl : UserControl
     {
         /// <summary>
-        /// The XAML defines only an empty Grid, so this control shows no content.
+        /// Shows the control unit's title and address and lets the address be edited; the XAML
+        /// binds to PresetSEConfig property names.
         /// </summary>
         public PresetSEControl()
         {
