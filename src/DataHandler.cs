@@ -210,7 +210,7 @@ namespace VelvoTra
         }
 
         /// <summary>
-        /// Wraps one configurator telegram in a SEND_TO_IR USB packet and sends it. The telegram
+        /// Wraps one configurator telegram in a SEND_CONF_IR_GET_REPLY USB packet and sends it. The telegram
         /// and packet are kept on programmer so the UI and later code can see what was sent last.
         /// </summary>
         void sendTelegram(ConfiguratorTelegram telegram)
