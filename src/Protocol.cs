@@ -241,9 +241,12 @@ namespace VelvoTra
                 dat |= (UInt32)1 << 12;
             }
 
-            // No rounding up here: a preamble width that is not a multiple of 8 loses its top
-            // partial byte.
+            // Rounds bits up to whole bytes, so a 13-bit preamble keeps its parity bit 12.
             numberBytes = irParameter.preambleNumberBits / 8;
+            if ((irParameter.preambleNumberBits % 8) > 0)
+            {
+                numberBytes++;
+            }
             for (int i = 0; i < numberBytes; i++)
             {
                 ddList.Add((byte)(dat & 0xFF));
@@ -464,8 +467,8 @@ namespace VelvoTra
                 }
                 else
                 {
-                    // With the address not at bit 0, data is taken as starting at bit 0.
-                    res = (UInt32)((dat) & ((UInt64)(Math.Pow(2, numberBitsOrBytes - numberAddressBits - 1) - 1)));
+                    // With the address not at bit 0, data starts above the address, as generated.
+                    res = (UInt32)((dat >> (numberAddressBits + firstBitIndexAddress)) & ((UInt64)(Math.Pow(2, numberBitsOrBytes - numberAddressBits - firstBitIndexAddress - 1) - 1)));
                 }
             }
             else if (dataGenerationKind == 0)
@@ -481,7 +484,7 @@ namespace VelvoTra
                 }
                 else
                 {
-                    res = (UInt32)((dat) & ((UInt64)(Math.Pow(2, numberBitsOrBytes - numberAddressBits) - 1)));
+                    res = (UInt32)((dat >> (numberAddressBits + firstBitIndexAddress)) & ((UInt64)(Math.Pow(2, numberBitsOrBytes - numberAddressBits - firstBitIndexAddress) - 1)));
                 }
             }
             else if (dataGenerationKind == 1)
@@ -508,9 +511,8 @@ namespace VelvoTra
                 // The namespace must match the one used by deserializeListFromXML or the saved
                 // file will not load back.
                 XmlSerializer deserializer = new XmlSerializer(typeof(ObservableCollection<Protocol>), Global.XML_NAMESPACE);
-                // The file is closed only when Serialize succeeds; an exception leaves the writer
-                // open.
-                TextWriter writer = new StreamWriter(saveFileDialog1.FileName);
+                // The writer is closed even if Serialize throws.
+                using TextWriter writer = new StreamWriter(saveFileDialog1.FileName);
                 deserializer.Serialize(writer, protocolList);
                 writer.Close();
             }
@@ -522,7 +524,7 @@ namespace VelvoTra
             {
                 XmlSerializer deserializer = new XmlSerializer(typeof(ObservableCollection<Protocol>), Global.XML_NAMESPACE);
                 // Loads from the fixed Global.PATH_PROTOCOL without a dialog, unlike saving.
-                TextReader textReader = new StreamReader(Global.PATH_PROTOCOL);
+                using TextReader textReader = new StreamReader(Global.PATH_PROTOCOL);
                 ObservableCollection<Protocol> resultList = (ObservableCollection<Protocol>)deserializer.Deserialize(textReader);
                 textReader.Close();
                 return resultList;
