@@ -161,8 +161,9 @@ namespace VelvoTra
             set 
             {
                 channelInternalIr = value;
-                // While linked, RF = IR + offset, so IR 5 with offset -2 gives RF 3. The backing
-                // field is written directly so the channelRf setter does not push back.
+                // While linked, RF = IR + offset, so IR 5 with offset -2 gives RF 3, and no lower
+                // than 0. The backing field is written directly so the channelRf setter does not
+                // push back.
                 if (linkIrRfChannel == true)
                 {
                     if (linkChannelOffset > 0)
@@ -171,7 +172,7 @@ namespace VelvoTra
                     }
                     else if (linkChannelOffset < 0)
                     {
-                        channelInternalRf = value - Convert.ToUInt32(Math.Abs(linkChannelOffset));
+                        channelInternalRf = value - Math.Min(value, Convert.ToUInt32(Math.Abs(linkChannelOffset)));
                     }
                     else
                         channelInternalRf = value;
@@ -224,13 +225,13 @@ namespace VelvoTra
             set
             {
                 channelInternalRf = value;
-                // This is the inverse rule, IR = RF - offset, so RF = IR + offset holds whichever
-                // side is edited. RF 3 with offset -2 gives IR 5.
+                // This is the inverse rule, IR = RF - offset, no lower than 0, so RF = IR + offset
+                // holds whichever side is edited. RF 3 with offset -2 gives IR 5.
                 if (linkIrRfChannel == true)
                 {
                     if (linkChannelOffset > 0)
                     {
-                        channelInternalIr = value - Convert.ToUInt32(linkChannelOffset);
+                        channelInternalIr = value - Math.Min(value, Convert.ToUInt32(linkChannelOffset));
                     }
                     else if (linkChannelOffset < 0)
                     {
