@@ -56,26 +56,37 @@ namespace VelvoTra.Tests
                 Assert.Equal(stream.Skip(6).Take(7), telegram.getByteStream());
             }
             Assert.Equal((byte)Parameter.enum_protocol_parameterIds.PROPAID_RF_preambleData, rf[7]);
+
+            // A PPM preamble of 13 bits keeps its top partial byte with the parity bit 12.
+            protocolIr.irParameter.protocolVersion = (ushort)Protocol.PROTOCOL_ID.PROTOCOL_VERSION_ID_IR_PPM_IRS;
+            protocolIr.irParameter.preambleNumberBits = 13;
+            protocolIr.irParameter.preambleData = new byte[2];
+            protocolIr.generateDataIr(new TelegramAddressRealData(0xA4, 4));
+            Assert.Equal(new byte[] { 0xA4, 0x10 }, protocolIr.irParameter.preambleData);
         }
 
         [Theory]
-        [InlineData(0xA5u, 4u, true)]
-        [InlineData(0x01u, 1u, false)]
-        public void Protocol_ReadBackGivesAddressAndChannelThatWereWritten(uint address, uint channel, bool parityBitSet)
+        [InlineData(0xA5u, 4u, true, 0)]
+        [InlineData(0x01u, 1u, false, 0)]
+        [InlineData(0xA5u, 2u, true, 2)]
+        public void Protocol_ReadBackGivesAddressAndChannelThatWereWritten(uint address, uint channel, bool parityBitSet, int firstBitIndexAddress)
         {
             Protocol written = Protocol.deserializeListFromXML().First(p => p.id == (ushort)Protocol.PROTOCOL_ID.PROTOCOL_VERSION_ID_IR_CARRIER_IRS);
+            written.irParameter.dataFirstBitIndexAddress = (ushort)firstBitIndexAddress;
             written.generateDataIr(new TelegramAddressRealData(address, channel));
             Assert.Equal(parityBitSet, (written.irParameter.data[1] & 0x10) != 0);
 
             // cwtask_getHandsenderProtocol copies the replies into the archive's protocols.
             ObservableCollection<Protocol> archive = Protocol.deserializeListFromXML();
             Protocol protocolIr = archive.First(p => p.sendInterface == Protocol.SEND_INTERFACE_IR && p.irParameter.protocolVersion == written.irParameter.protocolVersion);
+            protocolIr.irParameter.dataFirstBitIndexAddress = (ushort)firstBitIndexAddress;
             Array.Copy(written.irParameter.data, protocolIr.irParameter.data, protocolIr.irParameter.data.Length);
             TelegramAddressRealData readIr = protocolIr.getAddressRealDataIr();
             Assert.Equal(address, readIr.address);
             Assert.Equal(channel, readIr.realData);
 
             Protocol protocolRf = archive.First(p => p.sendInterface == Protocol.SEND_INTERFACE_RF);
+            protocolRf.rfParameter.dataFirstBitIndexAddress = (ushort)firstBitIndexAddress;
             protocolRf.generateDataRf(new TelegramAddressRealData(address + 0x0300, channel));
             TelegramAddressRealData readRf = protocolRf.getAddressRealDataRf();
             Assert.Equal(address + 0x0300, readRf.address);
@@ -125,6 +136,14 @@ namespace VelvoTra.Tests
             Assert.Equal(5u, button.channelIr);
             button.channelIr = 7;
             Assert.Equal(6u, button.channelRf);
+
+            // A linked side below zero stays at channel 0.
+            button.linkChannelOffset = -3;
+            button.channelIr = 1;
+            Assert.Equal(0u, button.channelRf);
+            button.linkChannelOffset = 2;
+            button.channelRf = 1;
+            Assert.Equal(0u, button.channelIr);
 
             // Single-bit mode on either side drops the offset.
             button.binaryModeChannelRf = false;
