@@ -98,13 +98,19 @@ namespace VelvoTra
          */
         private void listBoxPresetAllHome_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // The as-cast yields null for a non-Preset item. The loop below dereferences preset
-            // without a check.
+            // The as-cast yields null for a non-Preset item or a cleared selection, which leaves
+            // the panels empty.
             Preset preset = listBoxPresetAllHome.SelectedItem as Preset;
             gridHomeRight.DataContext = preset;
 
             // Clear all presetButtonControls panels and put them together again according to the selected preset configuration
             presetSEControlStackPanel.Children.Clear();
+            presetButtonControlStackPanel1.Children.Clear();
+            presetButtonControlStackPanel2.Children.Clear();
+            presetButtonControlStackPanel3.Children.Clear();
+
+            if (preset == null)
+                return;
 
             // Controls are rebuilt from scratch on every selection, so earlier controls and their
             // bindings are dropped with Children.Clear.
@@ -115,10 +121,6 @@ namespace VelvoTra
 
                 presetSEControlStackPanel.Children.Add(presetSEControl);
             }
-
-            presetButtonControlStackPanel1.Children.Clear();
-            presetButtonControlStackPanel2.Children.Clear();
-            presetButtonControlStackPanel3.Children.Clear();
 
             // Wait until layout is loaded until every is fine the values of PresetSEControls are readable
             UpdateLayout();
@@ -211,6 +213,10 @@ namespace VelvoTra
          */
         private void buttonProgramHandsender_Click(object sender, RoutedEventArgs e)
         {
+            // Without a chosen preset there is nothing to work with.
+            if (listBoxPresetAllHome.SelectedIndex < 0)
+                return;
+
             // All three buttons are disabled before the start. communicationWorker.RunWorkerAsync
             // throws while the worker is busy, and the buttons share one worker.
             buttonGetHandsenderInfo.IsEnabled = false;
@@ -219,7 +225,6 @@ namespace VelvoTra
 
             List<Object> arguments = new List<object>();
             arguments.Add(DataHandler.enum_communicationWorkerTask.CWTASK_PROGRAM);
-            // SelectedIndex is -1 with no selection, and indexing presetListAll would then throw.
             // The list and the combo box share one source, so the indices match.
             arguments.Add(dataArchive.presetListAll[listBoxPresetAllHome.SelectedIndex]);
 
@@ -238,6 +243,9 @@ namespace VelvoTra
          */
         private void buttonGetHandsenderProtocol_Click(object sender, RoutedEventArgs e)
         {
+            if (listBoxPresetAllHome.SelectedIndex < 0)
+                return;
+
             // Same guard as in buttonProgramHandsender_Click: one shared worker, so all three
             // buttons are disabled.
             buttonGetHandsenderInfo.IsEnabled = false;
@@ -262,6 +270,9 @@ namespace VelvoTra
          */
         private void buttonGetHandsenderInfo_Click(object sender, RoutedEventArgs e)
         {
+            if (listBoxPresetAllHome.SelectedIndex < 0)
+                return;
+
             // Same guard as in buttonProgramHandsender_Click: one shared worker, so all three
             // buttons are disabled.
             buttonGetHandsenderInfo.IsEnabled = false;
@@ -446,8 +457,8 @@ namespace VelvoTra
          */
         private void buttonPreferencesSave_Click(object sender, RoutedEventArgs e)
         {
-            // Get selected language and save it
-            Global.preferencesList[0].culture = (string)comboPreferencesLangugage.SelectedItem;
+            // Get selected language and save it; with none selected the current one stays
+            Global.preferencesList[0].culture = (string)comboPreferencesLangugage.SelectedItem ?? Global.preferencesList[0].culture;
             // Only element [0] is edited. The new culture is applied by changeLanguage in the
             // constructor, which this handler does not call.
             Preferences.serializeListToXML(Global.preferencesList);
