@@ -166,12 +166,15 @@ namespace VelvoTra
                 usbDeviceConnected = true;
                 connectionStatusString = System.Windows.Application.Current.Resources["text_usbConnected"] as string;
                 this.dataHandler.mainWindow.informUsbConnected();
-                // A failure to open the port is ignored, and the status stays connected.
+                // A port that cannot be opened counts as disconnected, so the next attach tries
+                // again.
                 try
                 {
                     this.comConnect(usbDeviceProperties.COMPort);
                 }
                 catch (Exception e) {
+                    usbDeviceDisconnect();
+                    return false;
                 }
 
                 return true;
