@@ -162,9 +162,8 @@ namespace VelvoTra
             if (showDialog == true)
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<Handsender>), Global.XML_NAMESPACE);
-                // If Serialize throws, the writer is not closed and the file handle stays open
-                // until finalization.
-                TextWriter writer = new StreamWriter(dialog.FileName);
+                // The writer is closed even if Serialize throws.
+                using TextWriter writer = new StreamWriter(dialog.FileName);
                 serializer.Serialize(writer, handsenderList);
                 writer.Close();
             }
@@ -180,7 +179,7 @@ namespace VelvoTra
             try
             {
                 XmlSerializer deserializer = new XmlSerializer(typeof(ObservableCollection<Handsender>), Global.XML_NAMESPACE);
-                TextReader textReader = new StreamReader(Global.PATH_HANDSENDER);
+                using TextReader textReader = new StreamReader(Global.PATH_HANDSENDER);
                 list = (ObservableCollection<Handsender>)deserializer.Deserialize(textReader);
                 textReader.Close();
                 return list;

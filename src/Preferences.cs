@@ -73,7 +73,7 @@ namespace VelvoTra
             XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<Preferences>), Global.XML_NAMESPACE);
             // StreamWriter creates or overwrites the file at this path, so each save replaces the
             // whole list.
-            TextWriter writer = new StreamWriter(Global.PATH_PREFERENCES);
+            using TextWriter writer = new StreamWriter(Global.PATH_PREFERENCES);
 
             // Serialize using the TextWriter.
             serializer.Serialize(writer, preferencesList);
@@ -121,7 +121,7 @@ namespace VelvoTra
 
                 }
 
-                TextReader reader = new StreamReader(Global.PATH_PREFERENCES);
+                using TextReader reader = new StreamReader(Global.PATH_PREFERENCES);
                 // Returns whatever list the file holds, including an empty one. Callers index [0]
                 // and so need at least one entry.
                 ObservableCollection<Preferences> presetList = (ObservableCollection<Preferences>)deserializer.Deserialize(reader);

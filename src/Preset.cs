@@ -241,7 +241,7 @@ namespace VelvoTra
                 // load.
                 XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<Preset>), Global.XML_NAMESPACE);
                 // An existing file at the chosen path is overwritten.
-                TextWriter writer = new StreamWriter(dlg.FileName);
+                using TextWriter writer = new StreamWriter(dlg.FileName);
                 serializer.Serialize(writer, presetList);
                 writer.Close();
             }
@@ -257,7 +257,7 @@ namespace VelvoTra
                 XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<Preset>), Global.XML_NAMESPACE);
                 // Loading always reads the fixed path Global.PATH_PRESET, not the file picked when
                 // saving, so a saved list is only loaded again if it was written to that path.
-                TextReader reader = new StreamReader(Global.PATH_PRESET);
+                using TextReader reader = new StreamReader(Global.PATH_PRESET);
                 ObservableCollection<Preset> presetList = (ObservableCollection<Preset>)serializer.Deserialize(reader);
                 reader.Close();
                 return presetList;

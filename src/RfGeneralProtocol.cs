@@ -53,8 +53,8 @@ namespace VelvoTra
                 // Namespace must match the one used by deserializeListFromXML, or saved files will
                 // not load back.
                 XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<RfGeneralProtocol>), Global.XML_NAMESPACE);
-                // The writer is not closed if Serialize throws.
-                TextWriter writer = new StreamWriter(setPath.FileName);
+                // The writer is closed even if Serialize throws.
+                using TextWriter writer = new StreamWriter(setPath.FileName);
                 serializer.Serialize(writer, rfGeneralProtocolList);
                 writer.Close();
             }
@@ -70,7 +70,7 @@ namespace VelvoTra
             try
             {
                 XmlSerializer deserializer = new XmlSerializer(typeof(ObservableCollection<RfGeneralProtocol>), Global.XML_NAMESPACE);
-                TextReader reader = new StreamReader(Global.PATH_RF_GENERAL_PROTOCOL);
+                using TextReader reader = new StreamReader(Global.PATH_RF_GENERAL_PROTOCOL);
                 object obj = deserializer.Deserialize(reader);
                 ObservableCollection<RfGeneralProtocol> output = (ObservableCollection<RfGeneralProtocol>)obj;
                 reader.Close();

@@ -90,7 +90,7 @@ namespace VelvoTra
                 // The namespace must match the one used for reading, or deserialization of the
                 // saved file fails.
                 XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<Steuereinheit>), Global.XML_NAMESPACE);
-                TextWriter textWriter = new StreamWriter(sfd.FileName);
+                using TextWriter textWriter = new StreamWriter(sfd.FileName);
                 serializer.Serialize(textWriter, steuereinheitList);
                 textWriter.Close();
             }
@@ -101,7 +101,7 @@ namespace VelvoTra
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<Steuereinheit>), Global.XML_NAMESPACE);
                 // Reads from the fixed catalogue path, not from the location chosen when saving.
-                TextReader textReader = new StreamReader(Global.PATH_STEUEREINHEIT);
+                using TextReader textReader = new StreamReader(Global.PATH_STEUEREINHEIT);
                 ObservableCollection<Steuereinheit> listSteuereinheit = (ObservableCollection<Steuereinheit>)serializer.Deserialize(textReader);
                 textReader.Close();
                 return listSteuereinheit;
