@@ -36,7 +36,7 @@ namespace VelvoTra
 			catch (Exception)
 			{
 				// Any load error ends up as error code 3 and the exception detail is not kept.
-				Global.messageBoxErrorCode(3);
+				Global.messageBoxErrorCode(Global.ERROR_DESERIALIZE_XML);
 			}
 		}
 	}

@@ -101,7 +101,7 @@ namespace VelvoTra
                        
             // create receive timer
             this.receiveTimer = new System.Timers.Timer();
-            this.receiveTimer.Interval = 5.0;
+            this.receiveTimer.Interval = UsbSerCom.TIMER_INTERVAL;
             // The timer fires once and is restarted at the end of its handler. Ticks therefore
             // never overlap, and the packet buffer is touched by only one tick at a time.
             this.receiveTimer.AutoReset = false;
@@ -179,7 +179,7 @@ namespace VelvoTra
         void waitForUsbPacketAndCheckAllGood()
         {
             // wait for the USB packet
-            if (!usbPacketReceivedEvent.WaitOne(3000))
+            if (!usbPacketReceivedEvent.WaitOne(UsbSerCom.USB_COMMUNICATION_RECEIVE_TIMEOUT_MS))
                 throw new Exception("text_programFailedUsbTimeout");
             // check for errors
             if (programmer.receiveUsbPacket.error)
@@ -219,7 +219,7 @@ namespace VelvoTra
             programmer.sendUsbPacket = new UsbPacket(UsbPacket.enum_programmerUsbCommand.PROGRAMMER_USB_COMMAND_SEND_CONF_IR_GET_REPLY,
                                                                          ConfiguratorTelegram.CONFIGURATOR_TELEGRAM_LENGTH_BYTE,
                                                                          programmer.sendIrTelegram.getByteStream());
-            Thread.Sleep((int)(5)); // IR telegram sending with relatively minimum USB polling intervall
+            Thread.Sleep(UsbSerCom.TIMER_INTERVAL); // IR telegram sending with relatively minimum USB polling intervall
 
             // Send current USB packet
             sendUsbDataPacket();
@@ -312,10 +312,10 @@ namespace VelvoTra
                     // Interface code written to the transmitter: 0 is IR only, 1 is RF only, 2 is
                     // both, 3 is none. The read-back in cwtask_getHandsenderProtocol decodes the
                     // same values.
-                    if (presetButtonConfig.irInterface && presetButtonConfig.rfInterface) data[0] = 0x02;
-                    else if (presetButtonConfig.irInterface) data[0] = 0x00;
-                    else if (presetButtonConfig.rfInterface) data[0] = 0x01;
-                    else data[0] = 0x03;
+                    if (presetButtonConfig.irInterface && presetButtonConfig.rfInterface) data[0] = Protocol.SEND_INTERFACE_RFIR;
+                    else if (presetButtonConfig.irInterface) data[0] = Protocol.SEND_INTERFACE_IR;
+                    else if (presetButtonConfig.rfInterface) data[0] = Protocol.SEND_INTERFACE_RF;
+                    else data[0] = Protocol.SEND_INTERFACE_OFF;
                     sendTelegram(new ConfiguratorTelegram(
                                                              ConfiguratorTelegram.enum_configuratorCommand.CONFIGURATOR_CMD_PROPA_WRITE,
                                                              (byte)eget.PropaMemory.enum_propaMemoryIndex.PROPA_MEM_INTERFACES,
@@ -468,22 +468,22 @@ namespace VelvoTra
                     // The reply holds data rather than an OK status, so only transport and CRC are
                     // checked here.
                     waitForUsbPacketAndCheckAllGood();
-                    if (programmer.receiveIrTelegram.data8 == 0)
+                    if (programmer.receiveIrTelegram.data8 == Protocol.SEND_INTERFACE_IR)
                     {
                         presetButtonConfig.irInterface = true;
                         presetButtonConfig.rfInterface = false;
                     }
-                    if (programmer.receiveIrTelegram.data8 == 1)
+                    if (programmer.receiveIrTelegram.data8 == Protocol.SEND_INTERFACE_RF)
                     {
                         presetButtonConfig.irInterface = false;
                         presetButtonConfig.rfInterface = true;
                     }
-                    if (programmer.receiveIrTelegram.data8 == 2)
+                    if (programmer.receiveIrTelegram.data8 == Protocol.SEND_INTERFACE_RFIR)
                     {
                         presetButtonConfig.irInterface = true;
                         presetButtonConfig.rfInterface = true;
                     }
-                    if (programmer.receiveIrTelegram.data8 == 3)
+                    if (programmer.receiveIrTelegram.data8 == Protocol.SEND_INTERFACE_OFF)
                     {
                         presetButtonConfig.irInterface = false;
                         presetButtonConfig.rfInterface = false;
@@ -513,9 +513,9 @@ namespace VelvoTra
                                                                                            proto.irParameter.protocolVersion == programmer.receiveIrTelegram.data16).FirstOrDefault();
 
                         // determine the carrier type from the protocolVersion
-                        if (protocolIr.irParameter.protocolVersion == 4 ||
-                            protocolIr.irParameter.protocolVersion == 2 ||
-                            protocolIr.irParameter.protocolVersion == 7) presetButtonConfig.irTypeCarrier = true;
+                        if (protocolIr.irParameter.protocolVersion == (ushort)Protocol.PROTOCOL_ID.PROTOCOL_VERSION_ID_IR_CARRIER_IRS ||
+                            protocolIr.irParameter.protocolVersion == (ushort)Protocol.PROTOCOL_ID.PROTOCOL_VERSION_ID_IR_CARRIER_16_TELEGRAMS_IRS ||
+                            protocolIr.irParameter.protocolVersion == (ushort)Protocol.PROTOCOL_ID.PROTOCOL_VERSION_ID_IR_CARRIER_160MS_BURST_IRS) presetButtonConfig.irTypeCarrier = true;
                         else presetButtonConfig.irTypeCarrier = false;
                         
 
@@ -659,9 +659,9 @@ namespace VelvoTra
                Handsender handsender =  mainWindow.dataArchive.handsenderListAll.Where(hs => hs.type == programmer.receiveIrTelegram.data16).FirstOrDefault();
 
                 // Test Handsender types, which are not allowed to program with the programmer
-               if (programmer.receiveIrTelegram.data16 == 0x7FF0 ||
-                   programmer.receiveIrTelegram.data16 == 0x7FF1 ||
-                   programmer.receiveIrTelegram.data16 == 0x7FF2)
+               if (programmer.receiveIrTelegram.data16 == (ushort)Handsender.HANDSENDER_TYPE.GLOBAL_SENDER_TYPE_HS_MN_IR_6_TEST ||
+                   programmer.receiveIrTelegram.data16 == (ushort)Handsender.HANDSENDER_TYPE.GLOBAL_SENDER_TYPE_HS_MN_IR_RF_6_TEST ||
+                   programmer.receiveIrTelegram.data16 == (ushort)Handsender.HANDSENDER_TYPE.GLOBAL_SENDER_TYPE_HS_MN_922_IR_RF_6_TEST)
                {
                    testHandsenderInProduction = true;
                }

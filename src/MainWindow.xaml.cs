@@ -56,7 +56,7 @@ namespace VelvoTra
             {
                 // After a failure Global.preferencesList keeps whatever value it had before this
                 // call.
-                Global.messageBoxErrorCode(3);
+                Global.messageBoxErrorCode(Global.ERROR_DESERIALIZE_XML);
             }
 
             // Init language

@@ -35,7 +35,7 @@ namespace VelvoTra
             this.compatibleSensor = compatibleSensor;
             this.irParameter = irParameter;
             this.rfParameter = rfParameter;
-            dataGenerationKind = 0;
+            dataGenerationKind = DATA_GENERATION_KIND_STANDARD;
         }
 
         public Protocol(UInt16 id, byte sendInterface, ObservableCollection<UInt16> compatibleSensor, IrParameter irParameter, RfParameter rfParameter, byte dataGenerationKind)
@@ -339,10 +339,9 @@ namespace VelvoTra
             {
                 res.address = getAddressHelperFunction(true, irParameter.data, irParameter.dataNumberBits, irParameter.numberAddressBits, irParameter.dataFirstBitIndexAddress);
 
-                // The trailing 1 selects the carrier-IRS extraction, which takes data from bit 2
-                // upward.
+                // The carrier-IRS kind selects the extraction that takes data from bit 2 upward.
                 res.realData = getRealDataHelperFunction(true, irParameter.data, irParameter.dataNumberBits,
-                    (byte)irParameter.numberAddressBits, irParameter.dataFirstBitIndexAddress, 1);
+                    (byte)irParameter.numberAddressBits, irParameter.dataFirstBitIndexAddress, DATA_GENERATION_KIND_IR_CARRIER_IRS);
 
                 res.realPreambleData = 0;
             }
@@ -396,7 +395,7 @@ namespace VelvoTra
             // address; the error box is shown but reading continues.
             if ((numberBitsOrBytes - numberAddressBits) < 0)
             {
-                Global.messageBoxErrorCode(2);
+                Global.messageBoxErrorCode(Global.ERROR_NUMBER_OF_BITS_NOT_VALID);
             }
 
             UInt16 numberBytes = (byte)(numberBitsOrBytes / 8);
@@ -421,7 +420,7 @@ namespace VelvoTra
         private UInt32 getRealDataHelperFunction(Boolean isIrData, byte[] data, byte numberBitsOrBytes, byte numberAddressBits,
             UInt16 firstBitIndexAddress)
         {
-            return getRealDataHelperFunction(isIrData, data, numberBitsOrBytes, numberAddressBits, firstBitIndexAddress, 0);
+            return getRealDataHelperFunction(isIrData, data, numberBitsOrBytes, numberAddressBits, firstBitIndexAddress, DATA_GENERATION_KIND_STANDARD);
         }
 
         private UInt32 getRealDataHelperFunction(Boolean isIrData, byte[] data, byte numberBitsOrBytes, byte numberAddressBits,
@@ -442,7 +441,7 @@ namespace VelvoTra
 
             if ((numberBitsOrBytes - numberAddressBits) < 0)
             {
-                Global.messageBoxErrorCode(2);
+                Global.messageBoxErrorCode(Global.ERROR_NUMBER_OF_BITS_NOT_VALID);
             }
 
             UInt16 numberBytes = (byte)(numberBitsOrBytes / 8);
@@ -459,7 +458,7 @@ namespace VelvoTra
             // For IR the standard mask is one bit narrower than the data field, which leaves out
             // the top bit. Example: 16 bits, 8 address bits, address at index 0 gives (dat >> 8) &
             // 0x7F.
-            if ((dataGenerationKind == 0) && (isIrData == true))
+            if ((dataGenerationKind == DATA_GENERATION_KIND_STANDARD) && (isIrData == true))
             {
                 if (firstBitIndexAddress == 0)
                 {
@@ -471,7 +470,7 @@ namespace VelvoTra
                     res = (UInt32)((dat >> (numberAddressBits + firstBitIndexAddress)) & ((UInt64)(Math.Pow(2, numberBitsOrBytes - numberAddressBits - firstBitIndexAddress - 1) - 1)));
                 }
             }
-            else if (dataGenerationKind == 0)
+            else if (dataGenerationKind == DATA_GENERATION_KIND_STANDARD)
             {
                 // Without address bits the whole word is returned, truncated to 32 bits.
                 if (numberAddressBits == 0)
@@ -487,7 +486,7 @@ namespace VelvoTra
                     res = (UInt32)((dat >> (numberAddressBits + firstBitIndexAddress)) & ((UInt64)(Math.Pow(2, numberBitsOrBytes - numberAddressBits - firstBitIndexAddress) - 1)));
                 }
             }
-            else if (dataGenerationKind == 1)
+            else if (dataGenerationKind == DATA_GENERATION_KIND_IR_CARRIER_IRS)
             {
                 // Carrier-IRS data starts at bit 2 and is two bits narrower than the space left
                 // after the address.

@@ -130,7 +130,7 @@ namespace VelvoTra
             {
                 // Any failure, including a ReadTimeout expiry, only shows error 4 and is not
                 // passed on to the caller.
-                Global.messageBoxErrorCode(4);
+                Global.messageBoxErrorCode(Global.ERROR_SERIAL_PORT_COMMUNICATION_FAILED);
             }
         }
 
@@ -142,7 +142,7 @@ namespace VelvoTra
             }
             catch (Exception e)
             {
-                Global.messageBoxErrorCode(4);
+                Global.messageBoxErrorCode(Global.ERROR_SERIAL_PORT_COMMUNICATION_FAILED);
             }
         }
 
