@@ -213,15 +213,15 @@ namespace VelvoTra
             int index = 0;
 
             //Antwort auslesen
-            this.cmd = (enum_configuratorCommand)Convert.ToByte(buffer[index++] & (UInt16)0x00FF);
-            this.paid_button = Convert.ToByte(buffer[index++] & (UInt16)0x00FF);
+            this.cmd = (enum_configuratorCommand)Convert.ToByte(buffer[index++] & 0x00FF);
+            this.paid_button = Convert.ToByte(buffer[index++] & 0x00FF);
             this.data = new byte[CONFIGURATOR_TELEGRAM_DATA_LENGTH_BYTE];
 
             for(int i=0; i<CONFIGURATOR_TELEGRAM_DATA_LENGTH_BYTE; i++){
-                this.data[i] = Convert.ToByte(buffer[index++] & (UInt16)0x00FF);
+                this.data[i] = Convert.ToByte(buffer[index++] & 0x00FF);
             }
 
-            byte crc8GivenInBuffer = Convert.ToByte(buffer[index++] & (UInt16)0x00FF);
+            byte crc8GivenInBuffer = Convert.ToByte(buffer[index++] & 0x00FF);
 
             //Crc8-Berechnung
             calculateCrc8();

@@ -179,8 +179,7 @@ namespace VelvoTra
         {
             get
             {
-                String s = "";
-                return s;
+                return "";
             }
         }
 

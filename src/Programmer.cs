@@ -75,7 +75,6 @@ namespace VelvoTra
         /// </summary>
         public static string getSoftHardWareVersionFromUInt16(ushort data)
         {
-            string version;
             string firstValue;
             string secondValue;
 
@@ -83,9 +82,7 @@ namespace VelvoTra
             firstValue = Convert.ToString((data >> 8) & 0xFF);
             secondValue = Convert.ToString(data & 0xFF);
 
-            version = firstValue + "." + secondValue;
-
-            return version;
+            return firstValue + "." + secondValue;
         }
 
         #endregion

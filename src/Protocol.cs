@@ -332,7 +332,7 @@ namespace VelvoTra
                 }
 
                 res.realData = getRealDataHelperFunction(true, irParameter.data, irParameter.dataNumberBits,
-                    (byte)irParameter.numberAddressBits, irParameter.dataFirstBitIndexAddress);
+                    irParameter.numberAddressBits, irParameter.dataFirstBitIndexAddress);
                 res.realPreambleData = 0;
             }
             if (dataGenerationKind == DATA_GENERATION_KIND_IR_CARRIER_IRS)
@@ -341,7 +341,7 @@ namespace VelvoTra
 
                 // The carrier-IRS kind selects the extraction that takes data from bit 2 upward.
                 res.realData = getRealDataHelperFunction(true, irParameter.data, irParameter.dataNumberBits,
-                    (byte)irParameter.numberAddressBits, irParameter.dataFirstBitIndexAddress, DATA_GENERATION_KIND_IR_CARRIER_IRS);
+                    irParameter.numberAddressBits, irParameter.dataFirstBitIndexAddress, DATA_GENERATION_KIND_IR_CARRIER_IRS);
 
                 res.realPreambleData = 0;
             }
@@ -361,13 +361,13 @@ namespace VelvoTra
             {
                 if (rfParameter.numberAddressBits > 0)
                 {
-                    res.address = getAddressHelperFunction(false, rfParameter.data, rfParameter.dataNumberBytes, (byte)rfParameter.numberAddressBits, rfParameter.dataFirstBitIndexAddress);
+                    res.address = getAddressHelperFunction(false, rfParameter.data, rfParameter.dataNumberBytes, rfParameter.numberAddressBits, rfParameter.dataFirstBitIndexAddress);
                 }
 
-                res.realData = getRealDataHelperFunction(false, rfParameter.data, rfParameter.dataNumberBytes, (byte)rfParameter.numberAddressBits, rfParameter.dataFirstBitIndexAddress);
+                res.realData = getRealDataHelperFunction(false, rfParameter.data, rfParameter.dataNumberBytes, rfParameter.numberAddressBits, rfParameter.dataFirstBitIndexAddress);
 
-                res.realPreambleData = getRealDataHelperFunction(false, rfParameter.preambleData, rfParameter.preambleNumberBytes, (byte)rfParameter.numberAddressBits, rfParameter.preambleFirstBitIndexAddress);
-                res.realPostambleData = getRealDataHelperFunction(false, rfParameter.postambleData, rfParameter.postambleNumberBytes, (byte)rfParameter.numberAddressBits, rfParameter.postambleFirstBitIndexAddress);
+                res.realPreambleData = getRealDataHelperFunction(false, rfParameter.preambleData, rfParameter.preambleNumberBytes, rfParameter.numberAddressBits, rfParameter.preambleFirstBitIndexAddress);
+                res.realPostambleData = getRealDataHelperFunction(false, rfParameter.postambleData, rfParameter.postambleNumberBytes, rfParameter.numberAddressBits, rfParameter.postambleFirstBitIndexAddress);
             }
 
             return res;
@@ -412,9 +412,7 @@ namespace VelvoTra
             }
 
             // Mask is 2^numberAddressBits - 1, for example 8 bits give 0xFF.
-            UInt32 adr = (UInt32)((dat >> firstBitIndexAddress) & ((UInt64)(Math.Pow(2, numberAddressBits) - 1)));
-
-            return adr;
+            return (UInt32)((dat >> firstBitIndexAddress) & ((UInt64)(Math.Pow(2, numberAddressBits) - 1)));
         }
 
         private UInt32 getRealDataHelperFunction(Boolean isIrData, byte[] data, byte numberBitsOrBytes, byte numberAddressBits,

@@ -42,7 +42,7 @@ namespace VelvoTra
                       Boolean dataLengthVariable)
         {
             this.protocolVersion = protocolVersion;
-            this.aesCounterOBufferValue = aesCounterOBufferValue; ;
+            this.aesCounterOBufferValue = aesCounterOBufferValue;
             this.aesPrivateKey = aesPrivateKey;
             this.aesOn = aesOn;
             this.carrierFrequency = carrierFrequency;

@@ -71,8 +71,7 @@ namespace VelvoTra
             {
                 XmlSerializer deserializer = new XmlSerializer(typeof(ObservableCollection<RfGeneralProtocol>), Global.XML_NAMESPACE);
                 using TextReader reader = new StreamReader(Global.PATH_RF_GENERAL_PROTOCOL);
-                object obj = deserializer.Deserialize(reader);
-                ObservableCollection<RfGeneralProtocol> output = (ObservableCollection<RfGeneralProtocol>)obj;
+                ObservableCollection<RfGeneralProtocol> output = (ObservableCollection<RfGeneralProtocol>)deserializer.Deserialize(reader);
                 reader.Close();
 
                 return output;

@@ -69,9 +69,7 @@ namespace VelvoTra
             get { 
                 // Shows log2(channelsCount + 1) next to channelsCount, e.g. 15 channels gives
                 // "max. 4 / 15"; counts not of the form 2^n-1 yield a fractional value.
-                string text = "max. " + Convert.ToString(Math.Log(this.channelsCount + 1, 2)) + " / " + Convert.ToString(this.channelsCount) + " " + Application.Current.Resources["text_channels"]?.ToString();
-                
-                return text;
+                return "max. " + Convert.ToString(Math.Log(this.channelsCount + 1, 2)) + " / " + Convert.ToString(this.channelsCount) + " " + Application.Current.Resources["text_channels"]?.ToString();
             } 
         }
 

@@ -115,8 +115,8 @@ namespace VelvoTra
 
             // CRC is written low byte first, matching the little endian order read back in the
             // buffer constructor.
-            buffer[i++] = Convert.ToByte((((uint)this.crc16) >> 0) & 0xFF);
-            buffer[i++] = Convert.ToByte((((uint)this.crc16) >> 8) & 0xFF);
+            buffer[i++] = Convert.ToByte((this.crc16 >> 0) & 0xFF);
+            buffer[i++] = Convert.ToByte((this.crc16 >> 8) & 0xFF);
 
             return buffer;
         }

@@ -126,7 +126,7 @@ namespace VelvoTra
             {
                 comPort.Read(buffer, 0, length);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // Any failure, including a ReadTimeout expiry, only shows error 4 and is not
                 // passed on to the caller.
@@ -140,7 +140,7 @@ namespace VelvoTra
             {
                 comPort.Write(buffer, 0, length);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 Global.messageBoxErrorCode(Global.ERROR_SERIAL_PORT_COMMUNICATION_FAILED);
             }
@@ -172,7 +172,7 @@ namespace VelvoTra
                 {
                     this.comConnect(usbDeviceProperties.COMPort);
                 }
-                catch (Exception e) {
+                catch (Exception) {
                     usbDeviceDisconnect();
                     return false;
                 }
@@ -195,7 +195,7 @@ namespace VelvoTra
             {
                 this.comDisconnect();
             }
-            catch (Exception e) {
+            catch (Exception) {
             }
         }
 
