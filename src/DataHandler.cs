@@ -253,13 +253,13 @@ namespace VelvoTra
                 cwtask_getHandsenderInfo(sender, e);
 
                 Handsender actualHandsender = programmer.currentPreset.handsender;
-                int progresValue = 0;
+                int progressValue = 0;
                 // Three progress steps per button plus one step for the final exit. Example: 4
                 // buttons gives 100 / 13 = 7 per step. Integer division leaves the bar at 84
                 // before the final ReportProgress(100). An empty button list gives 100 / 1.
-                int progresStep = 100 / ((programmer.currentPreset.presetButtonConfigList.Count) * 3 + 1); 
+                int progressStep = 100 / ((programmer.currentPreset.presetButtonConfigList.Count) * 3 + 1); 
 
-                communicationWorker.ReportProgress(progresValue);
+                communicationWorker.ReportProgress(progressValue);
 
                 programmer.programStatusString = Application.Current.Resources["text_programRunning"] as string;
               
@@ -303,8 +303,8 @@ namespace VelvoTra
                                                               (byte)0));
                     waitForUsbPacketAndCheckAllGoodAndAnswerOk();                   
                     //
-                    progresValue += progresStep;
-                    communicationWorker.ReportProgress(progresValue);
+                    progressValue += progressStep;
+                    communicationWorker.ReportProgress(progressValue);
 
 
                     // interfaces
@@ -353,8 +353,8 @@ namespace VelvoTra
 
                     }
                     //
-                    progresValue += progresStep;
-                    communicationWorker.ReportProgress(progresValue);
+                    progressValue += progressStep;
+                    communicationWorker.ReportProgress(progressValue);
 
                     if (actualHandsender.rfInterface)
                     {
@@ -390,8 +390,8 @@ namespace VelvoTra
                                                               (byte)0));
                     waitForUsbPacketAndCheckAllGoodAndAnswerOk();
                     //
-                    progresValue += progresStep;
-                    communicationWorker.ReportProgress(progresValue);
+                    progressValue += progressStep;
+                    communicationWorker.ReportProgress(progressValue);
                 }
 
                 // end communication with handsender
@@ -433,12 +433,12 @@ namespace VelvoTra
                 cwtask_getHandsenderInfo(sender, e);
 
                 Handsender actualHandsender = programmer.currentPreset.handsender;
-                int progresValue = 0;
+                int progressValue = 0;
                 // Four progress steps per button plus one. Example: 4 buttons gives 100 / 17 = 5
                 // per step.
-                int progresStep = 100 / ((programmer.currentPreset.presetButtonConfigList.Count) * 4 + 1); 
+                int progressStep = 100 / ((programmer.currentPreset.presetButtonConfigList.Count) * 4 + 1); 
 
-                communicationWorker.ReportProgress(progresValue);
+                communicationWorker.ReportProgress(progressValue);
 
                 programmer.programStatusString = Application.Current.Resources["text_programReadRunning"] as string;
                 
@@ -457,8 +457,8 @@ namespace VelvoTra
                                                                (byte)0));
                     waitForUsbPacketAndCheckAllGoodAndAnswerOk();
                     //
-                    progresValue += progresStep;
-                    communicationWorker.ReportProgress(progresValue);
+                    progressValue += progressStep;
+                    communicationWorker.ReportProgress(progressValue);
 
                     // interfaces
                     sendTelegram(new ConfiguratorTelegram(
@@ -489,8 +489,8 @@ namespace VelvoTra
                         presetButtonConfig.rfInterface = false;
                     }
                     //
-                    progresValue += progresStep;
-                    communicationWorker.ReportProgress(progresValue);
+                    progressValue += progressStep;
+                    communicationWorker.ReportProgress(progressValue);
 
                     TelegramAddressRealData currentTelegramAddressRealDataIr = new TelegramAddressRealData();
                     TelegramAddressRealData currentTelegramAddressRealDataRf = new TelegramAddressRealData();
@@ -599,8 +599,8 @@ namespace VelvoTra
                         presetButtonConfig.channelRf = currentTelegramAddressRealDataRf.realData;
                     }
                     //
-                    progresValue += progresStep;
-                    communicationWorker.ReportProgress(progresValue);
+                    progressValue += progressStep;
+                    communicationWorker.ReportProgress(progressValue);
 
 
                     // propa discard and end of button
@@ -612,8 +612,8 @@ namespace VelvoTra
                     // stored parameters.
                     waitForUsbPacketAndCheckAllGoodAndAnswerOk();
                     //
-                    progresValue += progresStep;
-                    communicationWorker.ReportProgress(progresValue);
+                    progressValue += progressStep;
+                    communicationWorker.ReportProgress(progressValue);
                 }
 
                 programmer.programStatusString = Application.Current.Resources["text_programReadSuccessful"] as string;

@@ -24,7 +24,7 @@ namespace VelvoTra
             ObservableCollection<Steuereinheit> list = new ObservableCollection<Steuereinheit>();
             list.Add(new Steuereinheit((ushort)Steuereinheit.STEUEREINHEIT_TYPE.CONTROLUNIT_TYPE_SIMPLY, "Simply", 15, 1, 255,
                 new ObservableCollection<UInt16>() { (ushort)Protocol.PROTOCOL_ID.PROTOCOL_VERSION_ID_IR_CARRIER_IRS, (ushort)Protocol.PROTOCOL_ID.PROTOCOL_VERSION_ID_RF_IRS },
-                new ObservableCollection<UInt16>() { (ushort)RfGeneralProtocol.RFGENERENALPROTOCOL_ID.RFGENERALPROTOCOL_VERSION_ID_RFPS1_868 },
+                new ObservableCollection<UInt16>() { (ushort)RfGeneralProtocol.RFGENERALPROTOCOL_ID.RFGENERALPROTOCOL_VERSION_ID_RFPS1_868 },
                 new ObservableCollection<UInt16>() { (ushort)Handsender.HANDSENDER_TYPE.GLOBAL_SENDER_TYPE_HS_MN_IRF_2, (ushort)Handsender.HANDSENDER_TYPE.GLOBAL_SENDER_TYPE_HS_MN_IRF_6 }));
             return list;
         }
@@ -55,8 +55,8 @@ namespace VelvoTra
         public static ObservableCollection<RfGeneralProtocol> generateRfGeneralProtocolList()
         {
             ObservableCollection<RfGeneralProtocol> list = new ObservableCollection<RfGeneralProtocol>();
-            list.Add(new RfGeneralProtocol((ushort)RfGeneralProtocol.RFGENERENALPROTOCOL_ID.RFGENERALPROTOCOL_VERSION_ID_RFPS1_868, new ObservableCollection<ushort>(),
-                new RfGeneralParameter((ushort)RfGeneralProtocol.RFGENERENALPROTOCOL_ID.RFGENERALPROTOCOL_VERSION_ID_RFPS1_868, 0, new byte[RfGeneralParameter.AES_PRIVATE_KEY_LENGTH],
+            list.Add(new RfGeneralProtocol((ushort)RfGeneralProtocol.RFGENERALPROTOCOL_ID.RFGENERALPROTOCOL_VERSION_ID_RFPS1_868, new ObservableCollection<ushort>(),
+                new RfGeneralParameter((ushort)RfGeneralProtocol.RFGENERALPROTOCOL_ID.RFGENERALPROTOCOL_VERSION_ID_RFPS1_868, 0, new byte[RfGeneralParameter.AES_PRIVATE_KEY_LENGTH],
                     false, 868300000, RfGeneralParameter.MODULATION_GFSK, 10,
                     4, false, 0xD391, true, 38400,
                     true)));
@@ -84,7 +84,7 @@ namespace VelvoTra
             {
                 list.Add(new PresetSEConfig(id, (ushort)Steuereinheit.STEUEREINHEIT_TYPE.CONTROLUNIT_TYPE_SIMPLY,
                     (ushort)Protocol.PROTOCOL_ID.PROTOCOL_VERSION_ID_IR_CARRIER_IRS, (ushort)Protocol.PROTOCOL_ID.PROTOCOL_VERSION_ID_RF_IRS,
-                    (ushort)RfGeneralProtocol.RFGENERENALPROTOCOL_ID.RFGENERALPROTOCOL_VERSION_ID_RFPS1_868, id));
+                    (ushort)RfGeneralProtocol.RFGENERALPROTOCOL_ID.RFGENERALPROTOCOL_VERSION_ID_RFPS1_868, id));
             }
             return list;
         }

@@ -124,9 +124,9 @@ namespace VelvoTra
                 using TextReader reader = new StreamReader(Global.PATH_PREFERENCES);
                 // Returns whatever list the file holds, including an empty one. Callers index [0]
                 // and so need at least one entry.
-                ObservableCollection<Preferences> presetList = (ObservableCollection<Preferences>)deserializer.Deserialize(reader);
+                ObservableCollection<Preferences> preferencesList = (ObservableCollection<Preferences>)deserializer.Deserialize(reader);
                 reader.Close();
-                return presetList;
+                return preferencesList;
             }
             catch (Exception ex)
             {

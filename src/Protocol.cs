@@ -507,10 +507,10 @@ namespace VelvoTra
             {
                 // The namespace must match the one used by deserializeListFromXML or the saved
                 // file will not load back.
-                XmlSerializer deserializer = new XmlSerializer(typeof(ObservableCollection<Protocol>), Global.XML_NAMESPACE);
+                XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<Protocol>), Global.XML_NAMESPACE);
                 // The writer is closed even if Serialize throws.
                 using TextWriter writer = new StreamWriter(saveFileDialog1.FileName);
-                deserializer.Serialize(writer, protocolList);
+                serializer.Serialize(writer, protocolList);
                 writer.Close();
             }
         }

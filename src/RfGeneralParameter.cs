@@ -17,8 +17,8 @@ namespace VelvoTra
         /// Carrier frequency bounds in Hz, 863.1 MHz to 869.9 MHz; nothing in this class checks
         /// carrierFrequency against them.
         /// </summary>
-        public const uint CARRIER_FRQUENCY_MIN = 863100000;
-        public const uint CARRIER_FRQUENCY_MAX = 869900000;
+        public const uint CARRIER_FREQUENCY_MIN = 863100000;
+        public const uint CARRIER_FREQUENCY_MAX = 869900000;
         /// <summary>
         /// Values stored in modulation; keep in step with the summary on that property.
         /// </summary>

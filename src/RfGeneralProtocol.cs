@@ -10,7 +10,7 @@ namespace VelvoTra
     public class RfGeneralProtocol
     {
         // if changes in this list is done, changes in RfGeneralProtocolSelection.cs must be done
-        public enum RFGENERENALPROTOCOL_ID : ushort 
+        public enum RFGENERALPROTOCOL_ID : ushort 
         {
             // TEMPLATE: rfGeneralHardware file RFPS1_868
             RFGENERALPROTOCOL_VERSION_ID_RFPS1_868 = 1,
@@ -85,7 +85,7 @@ namespace VelvoTra
 
 
         /// <summary>
-        /// Stored as an XML attribute; values are expected to come from RFGENERENALPROTOCOL_ID.
+        /// Stored as an XML attribute; values are expected to come from RFGENERALPROTOCOL_ID.
         /// </summary>
         [XmlAttribute("id")]
         public ushort id { get; set; }
