@@ -11,10 +11,10 @@ using Xunit;
 namespace VelvoTra.Tests
 {
     /// <summary>
-    /// One test a job, through the code that DataHandler, DataArchive and MainWindow run, short
-    /// of WPF.
+    /// The program's tasks, through the code that DataHandler, DataArchive and MainWindow run,
+    /// short of WPF.
     /// </summary>
-    public class JobTests
+    public class ApplicationTests
     {
         // What cwtask_program sends for one PROPA_WRITE: the telegram inside a USB packet.
         private static UsbPacket wrapAsProgramWrite(eget.PropaMemory.enum_propaMemoryIndex index, byte[] parameterData)
